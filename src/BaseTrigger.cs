@@ -4,3 +4,5 @@ public class BaseTrigger : MonoBehaviour
 {
     public TriggerType triggerType;
 }
+
+public enum TriggerType { }

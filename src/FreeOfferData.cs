@@ -13,7 +13,8 @@ public enum FreeOfferType
     TWITTER,
     RATE,
     PLUSONE,
-    APP
+    APP,
+    VIDEO
 }
 
 [Serializable]

@@ -316,3 +316,5 @@ public class SyncData
     public SyncedData settings;
     public int userID;
 }
+
+public enum SyncType { ALL, USER, SETTINGS }

@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public class CarTire
+{
+    [NonSerialized]
+    public int index;
+    public string folder;
+}
