@@ -16,6 +16,9 @@ public static class Scenes
         switch (scene)
         {
             case "menu": menu(); break;
+            case "race": race(); break;
+            case "studio": studio(false); break;
+            case "tirestudio": studio(true); break;
             default: throw new ArgumentException("unknown scene: " + scene);
         }
     }
@@ -111,7 +114,7 @@ public static class Scenes
     {
         applicationController();
 
-        GameObject cameraGO = make("Main Camera");
+        GameObject cameraGO = make("MainCamera");
         cameraGO.tag = "MainCamera";
         cameraGO.AddComponent<Camera>();
         cameraGO.transform.localEulerAngles = new Vector3(0f, 180f, 0f);
@@ -183,9 +186,11 @@ public static class Scenes
         store.freeTabGO = make("FreeTab", window, false);
         store.paidTabButtonHighlight = add<Image>("PaidTabHighlight", window);
         store.paidTabButtonLabel = add<Text>("PaidTabLabel", window);
+        store.paidTabButtonLabel.text = "COINS";
         store.freeTabButtonHighlight = add<Image>("FreeTabHighlight", window);
         store.freeTabButtonHighlight.enabled = false;
         store.freeTabButtonLabel = add<Text>("FreeTabLabel", window);
+        store.freeTabButtonLabel.text = "FREE";
         store.freeTabButtonLabel.color = new Color(0.67f, 0.67f, 0.67f, 1f);
         store.freeOffersContainer = make("Offers", store.freeTabGO.transform).transform;
         store.noOffersLeftGO = make("NoOffers", store.freeTabGO.transform, false);
@@ -242,5 +247,54 @@ public static class Scenes
         starterPack.priceLabel = add<Text>("Price", window);
         starterPack.oldPriceLabel = add<Text>("OldPrice", window);
         starterPack.timeLeftLabel = add<Text>("TimeLeft", window);
+    }
+
+    static void race()
+    {
+        applicationController();
+
+        make("GameController").AddComponent<GameController>();
+
+        LoadingController loading = make("Loading").AddComponent<LoadingController>();
+        loading.container = make("Window", loading.transform, false);
+
+        TrafficController traffic = make("Traffic").AddComponent<TrafficController>();
+        traffic.lanePositions = new[] { -6f, -2f, 2f, 6f };
+        for (int i = 0; i < 16; i++)
+        {
+            GameObject car = make("AICar" + i, traffic.transform);
+            car.transform.localPosition = new Vector3(0f, 0f, -200f);
+            AIController ai = car.AddComponent<AIController>();
+            ai.renderers = new Renderer[] { add<MeshRenderer>("Body", car.transform) };
+            ai.stopLights = make("StopLights", car.transform, false);
+            ai.signalLights = make("Signals", car.transform, false);
+        }
+
+        GameObject cameraGO = make("MainCamera");
+        cameraGO.tag = "MainCamera";
+        cameraGO.AddComponent<Camera>();
+        cameraGO.transform.localPosition = new Vector3(0f, 3f, -6f);
+        SteeringWheel steeringWheel = cameraGO.AddComponent<SteeringWheel>();
+        steeringWheel.wheelTransform = make("Wheel", cameraGO.transform).transform;
+        steeringWheel.wheelTransform.localPosition = new Vector3(0f, -1f, 2f);
+    }
+
+    /// <summary>The icon studios: the tool on the main camera, an object named carPos, the car or tire prefabs.</summary>
+    static void studio(bool tires)
+    {
+        carPrefabs();
+        GameObject cameraGO = make("MainCamera");
+        cameraGO.tag = "MainCamera";
+        cameraGO.AddComponent<Camera>();
+        cameraGO.transform.localPosition = new Vector3(0f, 1f, -5f);
+        make("carPos");
+        if (tires)
+        {
+            foreach (string model in carModels)
+                System.IO.Directory.CreateDirectory("Assets/Resources/Tires/" + model);
+            cameraGO.AddComponent<TireStudio>().cars = carModels;
+        }
+        else
+            cameraGO.AddComponent<Studio>().cars = carModels;
     }
 }

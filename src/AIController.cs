@@ -9,6 +9,7 @@ public class AIController : MonoBehaviour
     public GameObject signalLights;
     public float halfLength = 2.5f;
     public bool canSwitchLane = true;
+    public float despawnDistance = 200f;
 
     public int currentLaneIndex;
     public float speed;
@@ -26,6 +27,21 @@ public class AIController : MonoBehaviour
     {
         aiTransform = transform;
         isActive = false;
+    }
+
+    /// <summary>
+    /// Drives along its lane at speed (km/h) and goes back to the pool once it is despawnDistance away from the player.
+    /// </summary>
+    void Update()
+    {
+        if (!isActive)
+            return;
+
+        float direction = isSameDirection ? 1f : -1f;
+        aiTransform.position += new Vector3(0f, 0f, direction * speed / 3.6f * Time.deltaTime);
+
+        if (Mathf.Abs(aiTransform.position.z - GameController.carController.transform.position.z) > despawnDistance)
+            trafficController.makeReusable(this);
     }
 
     public void setSameDirection(bool sameDirection)

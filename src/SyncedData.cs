@@ -284,6 +284,7 @@ public class SyncedData
                     {
                         ObscuredPrefs.SetString("settings", JsonConvert.SerializeObject(data.settings));
                         SetValuesWithObject(data.settings);
+                        if (settingsReady != null) settingsReady();
                     }
                     // A non-positive userID from the server is treated as absent and leaves the
                     // current id unchanged.
