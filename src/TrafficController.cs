@@ -235,7 +235,7 @@ public class TrafficController : MonoBehaviour
         float areaEnd = firstCarFrontZ + end;
         float areaBegin = begin >= 0 ? firstCarFrontZ + begin : firstCarBackZ + begin;
         float closestAIFrontZ = -1;
-        int closestAIIndex = 0;
+        AIController closestAI = null;
         float otherCarZ = 0;
         float otherCarFrontZ;
         float otherCarBackZ;
@@ -249,26 +249,17 @@ public class TrafficController : MonoBehaviour
                 if (areaBegin <= otherCarFrontZ &&
                     areaEnd >= otherCarBackZ)
                 {
-                    // -1 marks no match, so a match whose back z is exactly -1 or negative is lost
-                    // and the method returns null.
-                    if (closestAIFrontZ == -1 ||
+                    if (closestAI == null ||
                         otherCarBackZ < closestAIFrontZ)
                     {
                         closestAIFrontZ = otherCarBackZ;
-                        closestAIIndex = x;
+                        closestAI = activeAI[x];
                     }
                 }
             }
         }
 
-        if (closestAIFrontZ >= 0)
-        {
-            return activeAI[closestAIIndex];
-        }
-        else
-        {
-            return null;
-        }
+        return closestAI;
     }
 
     private bool isPositionSuitable(int laneIndex, float positionZ, AIController ai)
