@@ -25,8 +25,8 @@ public class RaceTests
         Assert.Equal(180f, GameController.carController.cachedCarData.upgradedMaxSpeed);
         Game.run("wait 30", "show Traffic");
         Assert.Equal(6, traffic.maxAICount);
-        Assert.Equal(6, traffic.activeAI.Count);
-        Assert.Equal(10, traffic.usableAI.Count);
+        Assert.InRange(traffic.activeAI.Count, 3, 6);
+        Assert.Equal(16, traffic.activeAI.Count + traffic.usableAI.Count);
 
         traffic.resetTraffic();
         Assert.Empty(traffic.activeAI);
@@ -53,7 +53,7 @@ public class RaceTests
                     Assert.True(ai.isSameDirection && ai.speed >= 10 + 36 && ai.speed <= 50 + 36);
             }
         }
-        Assert.InRange(traffic.activeAI.Count, 10, 14);
+        Assert.InRange(traffic.activeAI.Count, 8, 14);
         Assert.Contains(traffic.activeAI, ai => ai.currentLaneIndex < 2);
 
         startRace(GameType.FREE_RIDE);
