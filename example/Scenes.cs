@@ -37,6 +37,14 @@ public static class Scenes
         return make(name, parent, active).AddComponent<T>();
     }
 
+    static GameObject mainCamera()
+    {
+        GameObject cameraGO = make("MainCamera");
+        cameraGO.tag = "MainCamera";
+        cameraGO.AddComponent<Camera>();
+        return cameraGO;
+    }
+
     static AudioClip clip(string name)
     {
         return new AudioClip { name = name };
@@ -114,9 +122,7 @@ public static class Scenes
     {
         applicationController();
 
-        GameObject cameraGO = make("MainCamera");
-        cameraGO.tag = "MainCamera";
-        cameraGO.AddComponent<Camera>();
+        GameObject cameraGO = mainCamera();
         cameraGO.transform.localEulerAngles = new Vector3(0f, 180f, 0f);
 
         MenuController menu = make("Menu").AddComponent<MenuController>();
@@ -270,9 +276,7 @@ public static class Scenes
             ai.signalLights = make("Signals", car.transform, false);
         }
 
-        GameObject cameraGO = make("MainCamera");
-        cameraGO.tag = "MainCamera";
-        cameraGO.AddComponent<Camera>();
+        GameObject cameraGO = mainCamera();
         cameraGO.transform.localPosition = new Vector3(0f, 3f, -6f);
         SteeringWheel steeringWheel = cameraGO.AddComponent<SteeringWheel>();
         steeringWheel.wheelTransform = make("Wheel", cameraGO.transform).transform;
@@ -283,9 +287,7 @@ public static class Scenes
     static void studio(bool tires)
     {
         carPrefabs();
-        GameObject cameraGO = make("MainCamera");
-        cameraGO.tag = "MainCamera";
-        cameraGO.AddComponent<Camera>();
+        GameObject cameraGO = mainCamera();
         cameraGO.transform.localPosition = new Vector3(0f, 1f, -5f);
         make("carPos");
         if (tires)

@@ -146,7 +146,7 @@ namespace UnityEngine
     }
 
     /// <summary>No sockets: file:// reads the disk, other hosts go to the in-process server registered for them.</summary>
-    public class WWW : IDisposable
+    public class WWW
     {
         public readonly string url;
         public byte[] bytes { get; private set; }
@@ -173,8 +173,6 @@ namespace UnityEngine
             }
             catch (Exception e) { error = e.Message; }
         }
-
-        public void Dispose() { }
     }
 }
 

@@ -73,7 +73,6 @@ namespace UnityEngine
     {
         static int level;
         public static void SetQualityLevel(int index) { level = index; }
-        public static int GetQualityLevel() { return level; }
     }
 
     public static class SystemInfo
@@ -101,8 +100,8 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) { return Host.keysUp.Contains(key); }
     }
 
-    public enum TextureFormat { ARGB32, RGB24 }
-    public enum RenderTextureFormat { ARGB32, Default }
+    public enum TextureFormat { ARGB32 }
+    public enum RenderTextureFormat { ARGB32 }
     public enum iPhoneGeneration { Unknown, iPhone, iPhone3G, iPhone3GS, iPhone4, iPhone4S, iPhone5, iPodTouch4Gen, iPodTouch5Gen, iPad2Gen, iPad3Gen, iPadMini1Gen }
 
     public class YieldInstruction { }
