@@ -57,9 +57,9 @@ public class RaceTests
         Assert.Contains(traffic.activeAI, ai => ai.currentLaneIndex < 2);
 
         startRace(GameType.FREE_RIDE);
-        Host.frame();
-        Assert.InRange(traffic.activeAI[0].speed, 130f, 170f);
-        Assert.InRange(traffic.activeAI[0].transform.position.z, 145f, 161f);
+        AIController first = traffic.activeAI[0];
+        Assert.InRange(first.speed, 130f, 170f);
+        Assert.InRange(first.transform.position.z - first.speed / 3.6f * Host.frameTime, 145f, 160.01f);
     }
 
     [Fact]
