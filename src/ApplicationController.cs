@@ -113,6 +113,7 @@ public class ApplicationController : MonoBehaviour
     {
         GoogleIABManager.billingSupportedEvent -= queryInventory;
         SyncedData.skusChanged -= queryInventory;
+        GoogleIABManager.queryInventorySucceededEvent -= queryInventorySucceeded;
 
         Prime31.GPGManager.authenticationSucceededEvent -= authenticationSucceeded;
         Prime31.GPGManager.authenticationFailedEvent -= authenticationFailed;

@@ -55,6 +55,7 @@ public class Studio : MonoBehaviour {
 		Camera.main.targetTexture = null;
 		Destroy(rt);
 		byte[] bytes = screenShot.EncodeToPNG();
+		Destroy(screenShot);
 		File.WriteAllBytes(cars[current] + ".png", bytes);
 	}
 	

@@ -304,6 +304,7 @@ public class SyncedData
                 Debug.Log(e.Message);
             }
         }
+        www.Dispose();
 
         isSyncing = false;
     }

@@ -59,7 +59,9 @@ public class TireStudio : MonoBehaviour {
 		// renders to the screen again.
 		RenderTexture.active = null;
 		Camera.main.targetTexture = null;
+		Destroy(tempRT);
 		byte[] bytes = screenShot.EncodeToPNG();
+		Destroy(screenShot);
 		// Overwrites the icon.png next to that car's model, with a path relative to the project
 		// folder.
 		File.WriteAllBytes("Assets/Resources/Tires/"+cars[current]+"/icon.png", bytes);

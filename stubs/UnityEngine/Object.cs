@@ -106,7 +106,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return go; } }
         public Transform transform { get { return go.transform; } }
         public override string name { get { return go.name; } set { go.name = value; } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
     }
 

@@ -146,7 +146,7 @@ namespace UnityEngine
     }
 
     /// <summary>No sockets: file:// reads the disk, other hosts go to the in-process server registered for them.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         public readonly string url;
         public byte[] bytes { get; private set; }
@@ -173,6 +173,8 @@ namespace UnityEngine
             }
             catch (Exception e) { error = e.Message; }
         }
+
+        public void Dispose() { bytes = null; }
     }
 }
 
