@@ -265,7 +265,7 @@ public class ApplicationController : MonoBehaviour
             StoreItem item = new StoreItem();
             item.currencyCode = sku.priceCurrencyCode;
             item.name = sku.title;
-            item.price = (float)(sku.priceAmountMicros / 1000000f);
+            item.price = sku.priceAmountMicros / 1000000f;
             item.sku = sku.productId;
             
             storeItems.Add(item);
@@ -443,13 +443,9 @@ public class ApplicationController : MonoBehaviour
 
         if (!DataController.instance.adFree)
         {
-            HZInterstitialAd.AdDisplayListener intListener = interstitialListener;
-            HZBannerAd.AdDisplayListener banListener = bannerListener;
-            HZIncentivizedAd.AdDisplayListener incListener = incentivizedListener;
-
-            HZBannerAd.setDisplayListener(banListener);
-            HZInterstitialAd.setDisplayListener(intListener);
-            HZIncentivizedAd.setDisplayListener(incListener);
+            HZBannerAd.setDisplayListener(bannerListener);
+            HZInterstitialAd.setDisplayListener(interstitialListener);
+            HZIncentivizedAd.setDisplayListener(incentivizedListener);
 
             HeyzapAds.start("YOUR_HEYZAP_PUBLISHER_ID", HeyzapAds.FLAG_NO_OPTIONS);
         }
