@@ -234,7 +234,7 @@ public class TrafficController : MonoBehaviour
         float firstCarBackZ = firstCarZ - halfLength;
         float areaEnd = firstCarFrontZ + end;
         float areaBegin = begin >= 0 ? firstCarFrontZ + begin : firstCarBackZ + begin;
-        float closestAIFrontZ = -1;
+        float closestAIBackZ = -1;
         AIController closestAI = null;
         float otherCarZ = 0;
         float otherCarFrontZ;
@@ -250,9 +250,9 @@ public class TrafficController : MonoBehaviour
                     areaEnd >= otherCarBackZ)
                 {
                     if (closestAI == null ||
-                        otherCarBackZ < closestAIFrontZ)
+                        otherCarBackZ < closestAIBackZ)
                     {
-                        closestAIFrontZ = otherCarBackZ;
+                        closestAIBackZ = otherCarBackZ;
                         closestAI = activeAI[x];
                     }
                 }
